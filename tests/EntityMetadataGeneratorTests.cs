@@ -46,16 +46,18 @@ public class EntityMetadataGeneratorTests
     public void GeneratesMetadataForEachEntity()
     {
         var entities = Generate("""
+            #nullable enable
             public class Order : Base
             {
-                private Customer _customer;
-                public List<Line> Lines { get; } = new();
+                private Customer? _customer;
+                public List<Line?> Lines { get; } = new();
                 public Note Note { get; set; }
                 public Order() { }
                 static Order() { }
                 public void Ship() { }
             }
-            public class Line : Entity<int> { }
+            public partial class Line : Entity<int> { }
+            public partial class Line { public Note? Note; public void Move() { } }
             public class Customer : Entity<int> { }
             public class Note : Entity<int> { }
             """).ToDictionary(e => e.EntityFullName);
@@ -65,6 +67,8 @@ public class EntityMetadataGeneratorTests
         Assert.False(entities["M.Line"].IsAggregateRoot);
         Assert.Equal(new[] { "M.Line", "M.Note", "M.Customer" }, entities["M.Order"].AssociatedEntities);
         Assert.Equal(new[] { "Ship", ".ctor", ".cctor" }, entities["M.Order"].Methods);
+        Assert.Equal(new[] { "M.Note" }, entities["M.Line"].AssociatedEntities);
+        Assert.Equal(new[] { "Move" }, entities["M.Line"].Methods);
     }
 
     [Fact]
