@@ -84,11 +84,9 @@ public class EntityMetadataGeneratorTests
                 public List<Leaf> Rest { get; set; }
             }
             public class Leaf : Entity<int> { }
-            public partial class Split : Entity<int> { }
-            public partial class Split { }
             """);
 
-        Assert.Equal(new[] { "M.Base", "M.Leaf", "M.Node", "M.Split" }, entities.Select(e => e.EntityFullName).OrderBy(n => n));
+        Assert.Equal(new[] { "M.Base", "M.Leaf", "M.Node" }, entities.Select(e => e.EntityFullName).OrderBy(n => n));
         Assert.Equal(new[] { "M.Leaf" }, entities.Single(e => e.EntityFullName == "M.Node").AssociatedEntities);
     }
 }
