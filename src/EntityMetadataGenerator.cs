@@ -31,7 +31,7 @@ public class EntityMetadataGenerator : IIncrementalGenerator
             foreach (var type in types)
             {
                 var model = compilation.GetSemanticModel(type.SyntaxTree);
-                var symbol = model.GetDeclaredSymbol(type) as INamedTypeSymbol;
+                var symbol = model.GetDeclaredSymbol(type);
                 if (symbol == null) continue;
                 // 只处理 public 类
                 if (!type.Modifiers.Any(m => m.IsKind(SyntaxKind.PublicKeyword))
